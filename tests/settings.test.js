@@ -107,7 +107,8 @@ test('Save refuses missing fields, blank client ids, wrong sign-ins and names in
         page = await open();
         await fill(page, fields, withOAuth);
         await click(page, 'btnSave');
-        assert.strictEqual(await page.locator('[id$="_pStatusMessage"], [id$="_pErrorMessage"]').count(), 0);
+        assert.strictEqual(await $(page, 'pErrorMessage').textContent(), 'Error saving connector configuration: Invalid Credentials');
+        assert.strictEqual(await $(page, 'pStatusMessage').count(), 0);
         await page.goto(page.url());
         assert.ok(await $(page, 'btnSave').isVisible());
     }

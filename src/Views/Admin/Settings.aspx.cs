@@ -155,8 +155,7 @@ namespace Episerver.Marketing.Connector.Eloqua.Views.Admin
 
                     //test to see if they can connect
                     var eloquaConnector = Connector as EloquaConnector;
-                    // If the test returns false, nothing is saved and no message appears, since
-                    // both paragraphs were hidden at the start of the handler.
+                    // If the test returns false, nothing is saved and the error message says so.
                     if (eloquaConnector.TestCredentials(currentCredentials))
                     {
                         //If there is data that is unsaved, save it now
@@ -183,6 +182,10 @@ namespace Episerver.Marketing.Connector.Eloqua.Views.Admin
                         // After a save the OAuth inputs are locked, matching the read-only state
                         // SetData sets up when stored credentials are first loaded.
                         SetOauthControlStates(false);
+                    }
+                    else
+                    {
+                        throw new Common.Exceptions.ConfigurationInvalidException("Invalid Credentials");
                     }
                 }
                 catch (Exception ex)
@@ -248,6 +251,8 @@ namespace Episerver.Marketing.Connector.Eloqua.Views.Admin
             uxUserNameRequired.Text = "*";
             uxPasswordRequired.Text = "*";
             uxCompanyNameRequired.Text = "*";
+            uxClientIdRequired.Text = "*";
+            uxClientSecretRequired.Text = "*";
 
             // Trimming makes an input of only spaces count as empty for the four main fields.
             if (String.IsNullOrEmpty(uxConnectorName.Text.Trim()))
